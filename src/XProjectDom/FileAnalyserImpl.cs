@@ -1,0 +1,177 @@
+/*
+ * Splits already-loaded lines into code, comment and blank for Pascal and C-family sources. Each
+ * InnerAnalyse walks myLines character by character and keeps comment and string state in locals
+ * across lines, so a block comment opened on one line marks the following lines until it closes. A
+ * line can be both code and comment when code precedes a comment opener, and characters inside
+ * strings never open comments.
+ */
+using System;
+
+namespace XProjectDom
+{
+	public class PascalFileAnalyser : FileAnalyser
+	{
+		public PascalFileAnalyser()
+		{
+		}
+		public override bool CheckFileExtension(string strExtension) 
+		{
+			return strExtension == "PAS";
+		}
+		protected override void InnerAnalyse()
+		{
+			// flag is set while inside a quoted string; flag2 is set while inside a brace comment
+			// and carries over to later lines.
+			bool flag = false;
+			bool flag2 = false;
+			foreach (LineInfo theLine in myLines)
+			{
+                theLine.CodeFlag = false;
+                // A line starting inside an open comment counts as comment even if the comment
+                // closes partway through it.
+                theLine.CommentFlag = flag2;
+                // An empty line counts as blank only when no brace comment is open around it.
+                if (theLine.LineText.Length == 0 && flag2 == false) theLine.BlankLine = true;
+				for (int i=0 ; i < theLine.LineText.Length ; i ++) 
+				{
+					char c = theLine.LineText[i];
+					char c2 = '\0';
+					if (i < theLine.LineText.Length - 1) c2 = theLine.LineText[i + 1];
+                    if (!Char.IsWhiteSpace(c)) theLine.BlankLine = false;
+					if (flag2) 
+					{
+                        theLine.BlankLine = false;
+                        theLine.CommentFlag = true;
+						if (c == '}') 
+						{
+							flag2 = false;
+						}
+					}
+					else
+					{
+						if (!flag) 
+						{
+							// A line comment ends the scan of this line; any code flagged before
+							// it stays set.
+							if (c == '/' && c2 == '/')
+							{
+								theLine.CommentFlag = true;
+								flag2 = false;
+								break;
+							}
+							else if (c == '{') 
+							{
+								// Text before the brace makes the line count as code as well as
+								// comment.
+								if (i > 0) theLine.CodeFlag = true;
+								theLine.CommentFlag = true;
+								flag2 = true;
+								i=i+1;
+								continue;
+							}
+							else if(c == '\'') 
+							{
+								flag = true;
+							}
+                        }
+						else 
+						{
+                            theLine.BlankLine = false;
+							if (c == '\'') 
+							{
+								// A quote preceded by a backslash does not end the string.
+								if (i > 0 && theLine.LineText[i-1] != '\\') 
+								{
+									flag = false;
+								}
+							}
+						}
+                        if (!Char.IsWhiteSpace(c))
+                        {
+                            theLine.CodeFlag = true;
+                        }
+					}
+				}
+			}
+		}
+	}
+
+	public class CFileAnalyser : FileAnalyser
+	{
+		public override bool CheckFileExtension(string strExtension) 
+		{
+			return strExtension == "C" || strExtension == "CPP" || strExtension == "H" || strExtension == "HPP";
+		}
+		protected override void InnerAnalyse()
+		{
+			// 0 means outside a string literal and 1 inside; string state carries across lines
+			// like the comment state.
+			int intStringFlag = 0;
+			bool blnCommentFlag = false;
+			foreach (LineInfo theLine in myLines)
+			{
+                theLine.CodeFlag = false;
+                if(theLine.LineText.Length == 0 && intStringFlag == 2) theLine.BlankLine = false;
+				for (int i=0 ; i < theLine.LineText.Length ; i ++) 
+				{
+					char c = theLine.LineText[i];
+					char c2 = '\0';
+					if (i < theLine.LineText.Length - 1) c2 = theLine.LineText[i + 1];
+                    if(!Char.IsWhiteSpace(c)) theLine.BlankLine = false;
+					if (blnCommentFlag) 
+					{
+                        theLine.BlankLine = false;
+                        theLine.CommentFlag = true;
+						if (c == '*' && c2 == '/') 
+						{
+							blnCommentFlag = false;
+							i=i+1;
+						}
+					}
+					else
+					{
+						if (intStringFlag == 0) 
+						{
+							if (c == '/' && c2 != '\0')
+							{
+								if (c2 == '/')
+								{
+									theLine.CommentFlag = true;
+									blnCommentFlag = false;
+									break;
+								}
+								else if (c2 == '*')
+								{
+									if (i > 0) theLine.CodeFlag = true;
+									theLine.CommentFlag = true;
+									blnCommentFlag = true;
+									i=i+1;
+									continue;
+								}
+                            }
+							if (c == '"')
+							{
+                                intStringFlag = 1;
+							}
+						}
+						else 
+                        {
+                            theLine.BlankLine = false;
+                            if (c == '"')
+							{
+								if (i > 0 && theLine.LineText[i-1] != '\\') 
+								{
+                                    intStringFlag = 0;
+								}
+							}
+						}
+						if(!Char.IsWhiteSpace(c))
+						{
+                            theLine.CodeFlag = true;
+						}
+					}
+				}
+			}
+		}
+	}
+}
