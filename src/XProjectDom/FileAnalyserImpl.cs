@@ -66,7 +66,6 @@ namespace XProjectDom
 								if (i > 0) theLine.CodeFlag = true;
 								theLine.CommentFlag = true;
 								flag2 = true;
-								i=i+1;
 								continue;
 							}
 							else if(c == '\'') 

@@ -38,6 +38,11 @@ namespace XProjectDom
                             {
                                 isInString = false;
                             }
+                            else
+                            {
+                                // A doubled quote stands for one quote inside the string.
+                                i++;
+                            }
                         }
                     }
                     else

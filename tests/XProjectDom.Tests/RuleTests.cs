@@ -1,0 +1,98 @@
+namespace XProjectDom.Tests
+{
+    using System.IO;
+    using Xunit;
+
+    /// <summary>
+    /// The rules that counting, copying and source-control cleaning rest on.
+    /// </summary>
+    public class RuleTests
+    {
+        /// <summary>
+        /// Analyses the text as a file of the given name and returns lines, code, comment and blank.
+        /// </summary>
+        private static int[] Count(FileAnalyser analyser, string strFileName, params string[] lines)
+        {
+            TestFolder folder = new TestFolder().Write(strFileName, string.Join("\r\n", lines));
+            ProjectFile file = new ProjectFile();
+            file.FullFileName = folder.File(strFileName);
+            analyser.Project = new CSProjectDocument();
+            Assert.True(analyser.CheckFileName(file.FullFileName));
+            analyser.Analyse(file);
+            return new int[] { file.LineCount, file.CodeCount, file.CommentCount, file.BlankCount };
+        }
+
+        [Fact]
+        public void CSharpAnalyser()
+        {
+            Assert.Equal(new int[] { 6, 3, 4, 1 }, Count(new CSFileAnalyser(), "a.cs",
+                "/* one", "   two */", "int x = 1; // note", "", "string s = \"/* not // a comment\";", "string t = @\"c:\\dir\"; /* c */"));
+        }
+
+        [Fact]
+        public void CAnalyser()
+        {
+            Assert.Equal(new int[] { 4, 2, 3, 0 }, Count(new CFileAnalyser(), "a.cpp",
+                "/* one", "   two */", "int x = 1; // note", "char *s = \"/* not // a \\\" comment\";"));
+        }
+
+        [Fact]
+        public void PascalAnalyser()
+        {
+            Assert.Equal(new int[] { 6, 4, 4, 0 }, Count(new PascalFileAnalyser(), "a.pas",
+                "{ one", "  two }", "x := 1; { note }", "s := '{ not // a comment';", "y := 2; {}", "z := 3;"));
+        }
+
+        [Fact]
+        public void VBAnalyser()
+        {
+            Assert.Equal(new int[] { 4, 2, 2, 1 }, Count(new VBFileAnalyser(), "a.bas",
+                "Dim s = \"it's\" ' note", "Dim t = \"a\"\"'b\"", "", "' comment"));
+        }
+
+        [Fact]
+        public void CopyFilesKeepsRelativePathsAndSkipsEntriesOutsideTarget()
+        {
+            TestFolder folder = new TestFolder().Write(
+                "Proj\\App.csproj", "<Project xmlns=\"http://schemas.microsoft.com/developer/msbuild/2003\"><ItemGroup>"
+                    + "<Compile Include=\"A.cs\" /><Compile Include=\"Sub\\B.cs\" /><Compile Include=\"..\\..\\Outside.cs\" /><Compile Include=\"Missing.cs\" />"
+                    + "</ItemGroup></Project>",
+                "Proj\\A.cs", "class A {}", "Proj\\Sub\\B.cs", "class B {}", "Outside.cs", "class C {}");
+            ProjectDocument document = ProjectDocument.Create(folder.File("Proj\\App.csproj"));
+            string strTarget = folder.File("Out\\Copy");
+            Directory.CreateDirectory(strTarget);
+            Assert.Equal(5, document.CopyFiles(strTarget, true));
+            Assert.Equal("class B {}", File.ReadAllText(Path.Combine(strTarget, "Sub\\B.cs")));
+            Assert.True(File.Exists(Path.Combine(strTarget, "App.csproj")));
+            Assert.True(File.Exists(Path.Combine(strTarget, "A.cs")));
+            Assert.False(File.Exists(folder.File("Out\\Outside.cs")));
+            Assert.Throws<System.ArgumentException>(() => document.CopyFiles(folder.File("Proj"), false));
+        }
+
+        [Fact]
+        public void RemoveSourceControlInfoClears2003Attributes()
+        {
+            TestFolder folder = new TestFolder().Write("App.vbproj",
+                "<VisualStudioProject><VisualBasic SccProjectName=\"SAK\" SccLocalPath=\"SAK\" SccAuxPath=\"SAK\" SccProvider=\"SAK\" ProjectType=\"Local\"><Files /></VisualBasic></VisualStudioProject>");
+            ProjectDocument document = ProjectDocument.Create(folder.File("App.vbproj"));
+            Assert.True(document.RemoveSourceControlInfo());
+            string strText = File.ReadAllText(folder.File("App.vbproj"));
+            Assert.DoesNotContain("SAK", strText);
+            Assert.Contains("ProjectType=\"Local\"", strText);
+        }
+
+        [Fact]
+        public void RemoveSourceControlInfoClearsMSBuildElements()
+        {
+            TestFolder folder = new TestFolder().Write("App.csproj",
+                "<Project ToolsVersion=\"4.0\" xmlns=\"http://schemas.microsoft.com/developer/msbuild/2003\"><PropertyGroup>"
+                    + "<AssemblyName>App</AssemblyName><SccProjectName>SAK</SccProjectName><SccLocalPath>SAK</SccLocalPath><SccProvider>SAK</SccProvider>"
+                    + "</PropertyGroup><ItemGroup><Compile Include=\"A.cs\" /></ItemGroup></Project>");
+            ProjectDocument document = ProjectDocument.Create(folder.File("App.csproj"));
+            Assert.True(document.RemoveSourceControlInfo());
+            string strText = File.ReadAllText(folder.File("App.csproj"));
+            Assert.DoesNotContain("SAK", strText);
+            Assert.Contains("<AssemblyName>App</AssemblyName>", strText);
+        }
+    }
+}
