@@ -302,7 +302,7 @@ namespace XLineCounter
         /// </summary>
         private void cmdCompress_Click(object sender, System.EventArgs e)
         {
-            string RarExe = @"C:\Program Files\WinRAR\WinRAR.exe";
+            string RarExe = Environment.ExpandEnvironmentVariables(@"%ProgramFiles%\WinRAR\WinRAR.exe");
             if (!System.IO.File.Exists(RarExe))
             {
                 System.Windows.Forms.MessageBox.Show("Can not find file " + RarExe);

@@ -1,5 +1,7 @@
 namespace XProjectDom.Tests
 {
+    using System;
+    using System.Diagnostics;
     using System.IO;
     using Xunit;
 
@@ -93,6 +95,50 @@ namespace XProjectDom.Tests
             string strText = File.ReadAllText(folder.File("App.csproj"));
             Assert.DoesNotContain("SAK", strText);
             Assert.Contains("<AssemblyName>App</AssemblyName>", strText);
+        }
+        /// <summary>
+        /// Lists an archive with 7z, as the archiver stand-in in stubs/WinRAR makes them.
+        /// </summary>
+        private static string List(string strArchive, string strPassword)
+        {
+            ProcessStartInfo info = new ProcessStartInfo("7z", "l -slt \"" + strArchive + "\" \"-p" + strPassword + "\"");
+            info.UseShellExecute = false;
+            info.RedirectStandardOutput = true;
+            info.RedirectStandardInput = true;
+            using (Process process = Process.Start(info))
+            {
+                string strOutput = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                return process.ExitCode == 0 ? strOutput : null;
+            }
+        }
+
+        [Fact]
+        public void MakeRarHandsAFreshStagingFolderToTheArchiver()
+        {
+            string strRarExe = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(strRarExe, "stubs/WinRAR/WinRAR.exe")))
+            {
+                strRarExe = Path.GetDirectoryName(strRarExe);
+            }
+            strRarExe = Path.Combine(strRarExe, "stubs/WinRAR/WinRAR.exe");
+            TestFolder folder = new TestFolder().Write(
+                "Proj\\App.csproj", "<Project xmlns=\"http://schemas.microsoft.com/developer/msbuild/2003\"><ItemGroup><Compile Include=\"Sub\\B.cs\" /></ItemGroup></Project>",
+                "Proj\\Sub\\B.cs", "class B {}", "Out 1\\App[2026-12-18]\\Stale.cs", "");
+            ProjectDocument document = ProjectDocument.Create(folder.File("Proj\\App.csproj"));
+            string strRarFile = folder.File("Out 1\\App[2026-12-18].rar");
+            document.MakeRar(strRarFile, strRarExe, null);
+            Assert.False(Directory.Exists(folder.File("Out 1\\App[2026-12-18]")));
+            string strListing = List(strRarFile, "");
+            Assert.Contains("Path = Sub/B.cs", strListing);
+            Assert.Contains("Path = App.csproj", strListing);
+            Assert.DoesNotContain("Stale.cs", strListing);
+
+            strRarFile = folder.File("Out 1\\Locked.rar");
+            document.MakeRar(strRarFile, strRarExe, " p w ");
+            Assert.False(Directory.Exists(folder.File("Out 1\\Locked")));
+            Assert.Null(List(strRarFile, "wrong"));
+            Assert.Contains("Path = Sub/B.cs", List(strRarFile, "p w"));
         }
     }
 }

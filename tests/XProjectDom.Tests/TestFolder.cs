@@ -17,7 +17,7 @@ namespace XProjectDom.Tests
         {
             for (int i = 0; i < nameAndText.Length; i += 2)
             {
-                string strFileName = System.IO.Path.Combine(Path, nameAndText[i].Replace('\\', System.IO.Path.DirectorySeparatorChar));
+                string strFileName = File(nameAndText[i]);
                 Directory.CreateDirectory(System.IO.Path.GetDirectoryName(strFileName));
                 System.IO.File.WriteAllText(strFileName, nameAndText[i + 1]);
             }
@@ -26,7 +26,7 @@ namespace XProjectDom.Tests
 
         public string File(string strName)
         {
-            return System.IO.Path.Combine(Path, strName);
+            return System.IO.Path.Combine(Path, strName.Replace('\\', System.IO.Path.DirectorySeparatorChar));
         }
 
         /// <summary>
