@@ -36,32 +36,32 @@ namespace XDesigner.Report
             set { strLabelEditHotKeysString = value; }
         }
 
-        private bool bolRefreshButtonVisible = true;
+        private bool blnRefreshButtonVisible = true;
         public bool RefreshButtonVisible
         {
-            get { return bolRefreshButtonVisible; }
-            set { bolRefreshButtonVisible = value; }
+            get { return blnRefreshButtonVisible; }
+            set { blnRefreshButtonVisible = value; }
         }
 
-        private bool bolShowVersionInfo = false;
+        private bool blnShowVersionInfo = false;
         public bool ShowVersionInfo
         {
-            get { return bolShowVersionInfo; }
-            set { bolShowVersionInfo = value; }
+            get { return blnShowVersionInfo; }
+            set { blnShowVersionInfo = value; }
         }
 
-        private bool bolShowWarringLabel = false;
+        private bool blnShowWarringLabel = false;
         public bool ShowWarringLabel
         {
-            get { return bolShowWarringLabel; }
-            set { bolShowWarringLabel = value; }
+            get { return blnShowWarringLabel; }
+            set { blnShowWarringLabel = value; }
         }
 
-        private bool bolToolbarVisible = true;
+        private bool blnToolbarVisible = true;
         public bool ToolbarVisible
         {
-            get { return bolToolbarVisible; }
-            set { bolToolbarVisible = value; }
+            get { return blnToolbarVisible; }
+            set { blnToolbarVisible = value; }
         }
 
         /// <summary>
