@@ -14,6 +14,7 @@ namespace XProjectDom
             //0 Normal
             //1 In "" string
             //2 In @""
+            //3 In '' char
             bool isInComment = false; ;
             foreach (LineInfo info in myLines)
             {
@@ -64,15 +65,20 @@ namespace XProjectDom
                             else
                                 iFileStatus = 1;
                         }
+                        else if (c == '\'')
+                            iFileStatus = 3;
                     }
                     else
                     {
                         info.BlankLine = false;
-                        if (c == '"')
-                        {
-                            if (i > 0 && info.LineText[i - 1] != '\\')
-                                iFileStatus = 0;
-                        }
+                        // A backslash escapes the next character except in @"", where "" stands
+                        // for one quote.
+                        if (c == '\\' && iFileStatus != 2)
+                            i++;
+                        else if (c == '"' && iFileStatus == 2 && last == '"')
+                            i++;
+                        else if (c == (iFileStatus == 3 ? '\'' : '"'))
+                            iFileStatus = 0;
                     }
                     if (!char.IsWhiteSpace(c)) info.CodeFlag = true;
                 }

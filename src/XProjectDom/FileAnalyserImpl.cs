@@ -78,11 +78,9 @@ namespace XProjectDom
                             theLine.BlankLine = false;
 							if (c == '\'') 
 							{
-								// A quote preceded by a backslash does not end the string.
-								if (i > 0 && theLine.LineText[i-1] != '\\') 
-								{
-									flag = false;
-								}
+								// Pascal has no backslash escape; a doubled quote ends the string and
+								// opens it again.
+								flag = false;
 							}
 						}
                         if (!Char.IsWhiteSpace(c))
@@ -103,9 +101,10 @@ namespace XProjectDom
 		}
 		protected override void InnerAnalyse()
 		{
-			// 0 means outside a string literal and 1 inside; string state carries across lines
-			// like the comment state.
+			// 0 means outside a string or character literal and 1 inside; chrQuote is the quote
+			// that closes it. String state carries across lines like the comment state.
 			int intStringFlag = 0;
+			char chrQuote = '"';
 			bool blnCommentFlag = false;
 			foreach (LineInfo theLine in myLines)
 			{
@@ -148,20 +147,23 @@ namespace XProjectDom
 									continue;
 								}
                             }
-							if (c == '"')
+							if (c == '"' || c == '\'')
 							{
                                 intStringFlag = 1;
+                                chrQuote = c;
 							}
 						}
 						else 
                         {
                             theLine.BlankLine = false;
-                            if (c == '"')
+                            if (c == '\\')
 							{
-								if (i > 0 && theLine.LineText[i-1] != '\\') 
-								{
-                                    intStringFlag = 0;
-								}
+								// The escaped character, a backslash or a quote, is skipped.
+								i=i+1;
+							}
+                            else if (c == chrQuote)
+							{
+                                intStringFlag = 0;
 							}
 						}
 						if(!Char.IsWhiteSpace(c))

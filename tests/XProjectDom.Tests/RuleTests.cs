@@ -27,22 +27,24 @@ namespace XProjectDom.Tests
         [Fact]
         public void CSharpAnalyser()
         {
-            Assert.Equal(new int[] { 6, 3, 4, 1 }, Count(new CSFileAnalyser(), "a.cs",
-                "/* one", "   two */", "int x = 1; // note", "", "string s = \"/* not // a comment\";", "string t = @\"c:\\dir\"; /* c */"));
+            Assert.Equal(new int[] { 10, 7, 7, 1 }, Count(new CSFileAnalyser(), "a.cs",
+                "/* one", "   two */", "int x = 1; // note", "", "string s = \"/* not // a comment\";", "string t = @\"c:\\dir\"; /* c */",
+                "string u = \"c:\\\\\"; char q = '\"'; // c", "string v = @\"c:\\\"; // c", "string w = @\"a", "\"; // c"));
         }
 
         [Fact]
         public void CAnalyser()
         {
-            Assert.Equal(new int[] { 4, 2, 3, 0 }, Count(new CFileAnalyser(), "a.cpp",
-                "/* one", "   two */", "int x = 1; // note", "char *s = \"/* not // a \\\" comment\";"));
+            Assert.Equal(new int[] { 6, 4, 5, 0 }, Count(new CFileAnalyser(), "a.cpp",
+                "/* one", "   two */", "int x = 1; // note", "char *s = \"/* not // a \\\" comment\";",
+                "char *t = \"c:\\\\\"; // c", "char q = '\"'; // c"));
         }
 
         [Fact]
         public void PascalAnalyser()
         {
-            Assert.Equal(new int[] { 6, 4, 4, 0 }, Count(new PascalFileAnalyser(), "a.pas",
-                "{ one", "  two }", "x := 1; { note }", "s := '{ not // a comment';", "y := 2; {}", "z := 3;"));
+            Assert.Equal(new int[] { 7, 5, 5, 0 }, Count(new PascalFileAnalyser(), "a.pas",
+                "{ one", "  two }", "x := 1; { note }", "s := '{ not // a comment';", "y := 2; {}", "z := 3;", "p := 'c:\\'; // c"));
         }
 
         [Fact]
