@@ -70,7 +70,10 @@ namespace XProjectDom
                             }
                         }
                         XmlNode nodeProjConfGroup = null;
-                        foreach (XmlNode node in doc.SelectNodes("/a:Project/a:ItemGroup/a:ProjectReference",mng))
+                        // The references are listed first, as removing them while the node list is walked skips some
+                        System.Collections.ArrayList projectReferences = new System.Collections.ArrayList();
+                        foreach (XmlNode node in doc.SelectNodes("/a:Project/a:ItemGroup/a:ProjectReference", mng)) projectReferences.Add(node);
+                        foreach (XmlNode node in projectReferences)
                         {
                             if (nodeProjConfGroup == null) nodeProjConfGroup = node.ParentNode;
                             string strRoot = rootPath;
@@ -101,7 +104,7 @@ namespace XProjectDom
                                 nodeRefGroup.AppendChild(element);
                                 bModify = true;
                             }
-                            nodeProjConfGroup.RemoveChild(node);
+                            node.ParentNode.RemoveChild(node);
                         }
                     }
                 }

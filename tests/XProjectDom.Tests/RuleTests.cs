@@ -91,12 +91,18 @@ namespace XProjectDom.Tests
             TestFolder folder = new TestFolder().Write("App.csproj",
                 "<Project ToolsVersion=\"4.0\" xmlns=\"http://schemas.microsoft.com/developer/msbuild/2003\"><PropertyGroup>"
                     + "<AssemblyName>App</AssemblyName><SccProjectName>SAK</SccProjectName><SccLocalPath>SAK</SccLocalPath><SccProvider>SAK</SccProvider>"
-                    + "</PropertyGroup><ItemGroup><Compile Include=\"A.cs\" /></ItemGroup></Project>");
+                    + "</PropertyGroup><ItemGroup><Reference Include=\"System\" /><ProjectReference Include=\"One\\One.csproj\" /><ProjectReference Include=\"Two\\Two.csproj\" /></ItemGroup>"
+                    + "<ItemGroup><Compile Include=\"A.cs\" /><ProjectReference Include=\"Three\\Three.csproj\" /></ItemGroup></Project>",
+                "One\\One.csproj", "<Project><PropertyGroup><AssemblyName>Core</AssemblyName></PropertyGroup></Project>", "Two\\Two.csproj", "<Project />");
             ProjectDocument document = ProjectDocument.Create(folder.File("App.csproj"));
             Assert.True(document.RemoveSourceControlInfo());
             string strText = File.ReadAllText(folder.File("App.csproj"));
             Assert.DoesNotContain("SAK", strText);
             Assert.Contains("<AssemblyName>App</AssemblyName>", strText);
+            // Every project reference, in any item group, becomes an assembly reference or goes.
+            Assert.DoesNotContain("ProjectReference", strText);
+            Assert.Contains("<Reference Include=\"Core.dll\">", strText);
+            Assert.Contains("<Reference Include=\"Two.dll\">", strText);
         }
         /// <summary>
         /// Lists an archive with 7z, as the archiver stand-in in stubs/WinRAR makes them.
