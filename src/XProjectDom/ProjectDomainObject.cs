@@ -204,7 +204,7 @@ namespace XProjectDom
                             {
                                 //资源文件
                                 ProjectFile file = new ProjectFile();
-                                file.FileName = RemoveFlag(txt);
+                                file.FileName = RemoveFlag(txt).Replace("*", Path.GetFileNameWithoutExtension(strFileName));
                                 file.FullFileName = Path.Combine(strRootPath, file.FileName);
                                 myFiles.Add(file);
                             }
@@ -230,6 +230,9 @@ namespace XProjectDom
                         {
                             txt = txt.Substring(0, txt.Length - 1);
                         }
+                        // A brace comment after the file name names the unit's form
+                        p = txt.IndexOf('{');
+                        if (p > 0) txt = txt.Substring(0, p);
                         txt = RemoveFlag(txt);
                         ProjectFile file = new ProjectFile();
                         file.FileName = txt;

@@ -101,13 +101,13 @@ namespace XProjectDom.Tests
         {
             ProjectDocument document = new TestFolder().Write(
                 "Pkg.bdsproj", "<BorlandProject><Delphi.Personality><Source><Source Name=\"MainSource\">Pkg.dpk</Source></Source></Delphi.Personality></BorlandProject>",
-                "Pkg.dpk", "package Pkg;\r\n\r\n{$R *.res}\r\n{$DESCRIPTION 'Demo package'}\r\n\r\nrequires\r\n  rtl;\r\n\r\ncontains\r\n  Unit1 in 'Unit1.pas';\r\n\r\nend.\r\n",
+                "Pkg.dpk", "package Pkg;\r\n\r\n{$R *.res}\r\n{$DESCRIPTION 'Demo package'}\r\n\r\nrequires\r\n  rtl;\r\n\r\ncontains\r\n  Unit1 in 'Unit1.pas' {Form1};\r\n\r\nend.\r\n",
                 "Unit1.pas", "unit Unit1;\r\n{ block\r\n  comment }\r\n\r\ninterface // note\r\nend.\r\n",
                 "Unit1.dfm", "object Form1: TForm1\r\nend\r\n").Count("Pkg.bdsproj");
             Assert.IsType<DelphiProjectDocument>(document);
             Assert.Equal(ProjectStyle.Delphi, document.Style);
             Assert.Equal("Demo package", document.Name);
-            Assert.Equal(new string[] { "Pkg.bdsproj:None", "*.res:None", "Unit1.pas:SourceCode", "Unit1.dfm:Resource" }, Names(document));
+            Assert.Equal(new string[] { "Pkg.bdsproj:None", "Pkg.res:None", "Unit1.pas:SourceCode", "Unit1.dfm:Resource" }, Names(document));
             AssertCounts(document.Files[2], 6, 3, 3, 1);
         }
 
