@@ -250,6 +250,7 @@ namespace XLineCounter
             myDocument = ProjectDocument.Create(txtFileName.Text);
             if (myDocument == null)
             {
+                this.cmdCompress.Enabled = false;
                 Alert("Analyse " + txtFileName.Text + " Error!");
                 return;
             }
@@ -306,6 +307,7 @@ namespace XLineCounter
             if (!System.IO.File.Exists(RarExe))
             {
                 System.Windows.Forms.MessageBox.Show("Can not find file " + RarExe);
+                return;
             }
             using (System.Windows.Forms.SaveFileDialog save = new System.Windows.Forms.SaveFileDialog())
             {

@@ -344,6 +344,7 @@ namespace XProjectDom
 			Process theProcess = Process.Start(theInfo);
 			// Blocks until the archiver exits; its exit code is not checked.
 			theProcess.WaitForExit();
+			theProcess.Close();
 		}
 		/// <summary>
 		/// A separator is appended to the base first so that "C:\out" does not accept
