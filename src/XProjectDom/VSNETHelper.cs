@@ -69,13 +69,11 @@ namespace XProjectDom
                                 break;
                             }
                         }
-                        XmlNode nodeProjConfGroup = null;
                         // The references are listed first, as removing them while the node list is walked skips some
                         System.Collections.ArrayList projectReferences = new System.Collections.ArrayList();
                         foreach (XmlNode node in doc.SelectNodes("/a:Project/a:ItemGroup/a:ProjectReference", mng)) projectReferences.Add(node);
                         foreach (XmlNode node in projectReferences)
                         {
-                            if (nodeProjConfGroup == null) nodeProjConfGroup = node.ParentNode;
                             string strRoot = rootPath;
                             if ((project.strOldProjectFileName != null) && (project.strOldProjectFileName.Trim().Length > 0))
                             {
