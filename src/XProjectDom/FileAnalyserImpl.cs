@@ -20,43 +20,43 @@ namespace XProjectDom
 		}
 		protected override void InnerAnalyse()
 		{
-			// flag is set while inside a quoted string; flag2 is set while inside a brace comment
-			// and carries over to later lines.
-			bool flag = false;
-			bool flag2 = false;
+			// blnStringFlag is set while inside a quoted string; blnCommentFlag is set while inside
+			// a brace comment and carries over to later lines.
+			bool blnStringFlag = false;
+			bool blnCommentFlag = false;
 			foreach (LineInfo theLine in myLines)
 			{
                 theLine.CodeFlag = false;
                 // A line starting inside an open comment counts as comment even if the comment
                 // closes partway through it.
-                theLine.CommentFlag = flag2;
+                theLine.CommentFlag = blnCommentFlag;
                 // An empty line counts as blank only when no brace comment is open around it.
-                if (theLine.LineText.Length == 0 && flag2 == false) theLine.BlankLine = true;
+                if (theLine.LineText.Length == 0 && blnCommentFlag == false) theLine.BlankLine = true;
 				for (int i=0 ; i < theLine.LineText.Length ; i ++) 
 				{
 					char c = theLine.LineText[i];
 					char c2 = '\0';
 					if (i < theLine.LineText.Length - 1) c2 = theLine.LineText[i + 1];
                     if (!Char.IsWhiteSpace(c)) theLine.BlankLine = false;
-					if (flag2) 
+					if (blnCommentFlag) 
 					{
                         theLine.BlankLine = false;
                         theLine.CommentFlag = true;
 						if (c == '}') 
 						{
-							flag2 = false;
+							blnCommentFlag = false;
 						}
 					}
 					else
 					{
-						if (!flag) 
+						if (!blnStringFlag) 
 						{
 							// A line comment ends the scan of this line; any code flagged before
 							// it stays set.
 							if (c == '/' && c2 == '/')
 							{
 								theLine.CommentFlag = true;
-								flag2 = false;
+								blnCommentFlag = false;
 								break;
 							}
 							else if (c == '{') 
@@ -65,12 +65,12 @@ namespace XProjectDom
 								// comment.
 								if (i > 0) theLine.CodeFlag = true;
 								theLine.CommentFlag = true;
-								flag2 = true;
+								blnCommentFlag = true;
 								continue;
 							}
 							else if(c == '\'') 
 							{
-								flag = true;
+								blnStringFlag = true;
 							}
                         }
 						else 
@@ -80,7 +80,7 @@ namespace XProjectDom
 							{
 								// Pascal has no backslash escape; a doubled quote ends the string and
 								// opens it again.
-								flag = false;
+								blnStringFlag = false;
 							}
 						}
                         if (!Char.IsWhiteSpace(c))
