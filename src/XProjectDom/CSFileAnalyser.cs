@@ -15,7 +15,7 @@ namespace XProjectDom
             //1 In "" string
             //2 In @""
             //3 In '' char
-            bool isInComment = false; ;
+            bool isInComment = false;
             foreach (LineInfo info in myLines)
             {
                 info.CodeFlag = false;
@@ -25,14 +25,14 @@ namespace XProjectDom
                 for (int i = 0; i < info.LineText.Length; i++)
                 {
                     char c = info.LineText[i];
-                    char last = '\0';
-                    if (i < (info.LineText.Length - 1)) last = info.LineText[i + 1];
+                    char next = '\0';
+                    if (i < (info.LineText.Length - 1)) next = info.LineText[i + 1];
                     if (!char.IsWhiteSpace(c)) info.BlankLine = false;
                     if (isInComment)
                     {
                         info.BlankLine = false;
                         info.CommentFlag = true;
-                        if (c == '*' && last == '/')
+                        if (c == '*' && next == '/')
                         {
                             isInComment = false;
                             i++;
@@ -41,15 +41,15 @@ namespace XProjectDom
                     }
                     if (iFileStatus == 0)
                     {
-                        if (c == '/' && last != 0)
+                        if (c == '/' && next != 0)
                         {
-                            if (last == '/')
+                            if (next == '/')
                             {
                                 info.CommentFlag = true;
                                 isInComment = false;
                                 break;
                             }
-                            else if (last == '*')
+                            else if (next == '*')
                             {
                                 if (i>0)info.CodeFlag = true;
                                 info.CommentFlag = true;
@@ -75,7 +75,7 @@ namespace XProjectDom
                         // for one quote.
                         if (c == '\\' && iFileStatus != 2)
                             i++;
-                        else if (c == '"' && iFileStatus == 2 && last == '"')
+                        else if (c == '"' && iFileStatus == 2 && next == '"')
                             i++;
                         else if (c == (iFileStatus == 3 ? '\'' : '"'))
                             iFileStatus = 0;

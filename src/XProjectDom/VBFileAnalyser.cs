@@ -27,14 +27,14 @@ namespace XProjectDom
                 for (int i = 0; i < info.LineText.Length; i++)
                 {
                     char c = info.LineText[i];
-                    char last = '\0';
-                    if (i < (info.LineText.Length - 1)) last = info.LineText[i + 1];
+                    char next = '\0';
+                    if (i < (info.LineText.Length - 1)) next = info.LineText[i + 1];
                     if (!char.IsWhiteSpace(c)) info.BlankLine = false;
                     if (isInString)
                     {
                         if (c == '"')
                         {
-                            if (last != '"')
+                            if (next != '"')
                             {
                                 isInString = false;
                             }
