@@ -151,9 +151,9 @@ namespace XProjectDom
         /// </summary>
         /// <param name="project">工程对象</param>
         /// <param name="strFileName">工程文件名</param>
-        /// <param name="ProjectStyle">工程类型</param>
+        /// <param name="strProjectType">工程类型</param>
         /// <returns></returns>
-        public static int LoadProject(ProjectDocument project, string strFileName, string ProjectStyle)
+        public static int LoadProject(ProjectDocument project, string strFileName, string strProjectType)
         {
             project.Files.Clear();
             string strSource = null;
@@ -175,7 +175,7 @@ namespace XProjectDom
                  Load Assembly Name
                  */
 
-                XmlNode AssemblyNameNode = doc.SelectSingleNode("VisualStudioProject/" + ProjectStyle + "/Build/Settings/@AssemblyName");
+                XmlNode AssemblyNameNode = doc.SelectSingleNode("VisualStudioProject/" + strProjectType + "/Build/Settings/@AssemblyName");
                 if (AssemblyNameNode != null)
                 {
                     project.Name = AssemblyNameNode.Value;
@@ -188,7 +188,7 @@ namespace XProjectDom
                 project.Files.Add(projFile);
 
                 //Add Code files to file list
-                foreach (XmlElement element in doc.SelectNodes("VisualStudioProject/" + ProjectStyle + "/Files/Include/File"))
+                foreach (XmlElement element in doc.SelectNodes("VisualStudioProject/" + strProjectType + "/Files/Include/File"))
                 {
                     ProjectFile file = new ProjectFile();
                     file.FileName = project.FixFileName(element.GetAttribute("RelPath"));
@@ -249,17 +249,17 @@ namespace XProjectDom
                     //Add Code files to file list
                     foreach (XmlElement element in doc.SelectNodes("a:Project/a:ItemGroup/*[name()='Compile' or name()='None' or name()='EmbeddedResource' or name()='Content']", mng))
                     {
-                        string strFileFile = element.GetAttribute("Include");
+                        string strInclude = element.GetAttribute("Include");
                         ProjectFile file = new ProjectFile();
-                        file.FileName = project.FixFileName(strFileFile);
+                        file.FileName = project.FixFileName(strInclude);
                         //Analyse full file name
-                        if (Path.IsPathRooted(strFileFile))
+                        if (Path.IsPathRooted(strInclude))
                         {
-                            file.FullFileName = strFileFile;
+                            file.FullFileName = strInclude;
                         }
                         else
                         {
-                            file.FullFileName = Path.Combine(project.RootPath, strFileFile);
+                            file.FullFileName = Path.Combine(project.RootPath, strInclude);
                         }
                         if (element.Name == "Compile")
                         {
