@@ -254,7 +254,6 @@ namespace XProjectDom
 			{
 				throw new ArgumentException("bad directory");
 			}
-            bool powerMode = System.Environment.UserInteractive;
             int intCount = 0;
 			foreach(ProjectFile theFile in this.myFiles)
 			{
