@@ -156,12 +156,7 @@ namespace XProjectDom
         public static int LoadProject(ProjectDocument project, string strFileName, string strProjectType)
         {
             project.Files.Clear();
-            string strSource = null;
-
-            using (StreamReader sr = new StreamReader(strFileName, System.Text.Encoding.GetEncoding(936), true))
-            {
-                strSource = sr.ReadToEnd();
-            }
+            string strSource = FileHelper.LoadAnsiFile(strFileName);
             if (strSource == null || strSource.Trim().Length == 0) return 0;
             strSource = strSource.Trim();
             if (strSource.IndexOf("<VisualStudioProject>") >= 0)
